@@ -68,10 +68,13 @@ namespace AIS2.Transformation
 						continue;
 					XElement item = new XElement(targets[i].Split('/')[childPath.Split('/').Length - 1]);
 					to.Add(item);
-					XElement block = model.Elements("CodeBlock").FirstOrDefault(b => (string)b.Attribute("Target") == targets[i]);
 					if (child.HasElements)
+					{
 						Map(child, childPath, item);
-					else if (block == null)
+						continue;
+					}
+					XElement block = model.Elements("CodeBlock").FirstOrDefault(b => (string)b.Attribute("Target") == targets[i]);
+					if (block == null)
 						item.Value = child.Value;
 					else
 					{
