@@ -72,7 +72,7 @@ namespace AIS2.CustomTransformations
 	#region Code Blocks
 	#region CustomerIDTransformation (e0a45b29-fd5c-497c-b011-5e7c084a2b72)
 	[CodeBlockAttribute("e0a45b29-fd5c-497c-b011-5e7c084a2b72")]
-	public class CustomerIDTransformation_1676 : PropertyTransformation
+	public class CustomerIDTransformation : PropertyTransformation
 	{
 		#region Property Transformation Implementation.
 		/// <summary>
