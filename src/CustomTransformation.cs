@@ -130,10 +130,10 @@ namespace AIS2.CustomTransformations
 			IIdentityProvider mappedIdProvider = base.Collaboration.GetIdentityProvider(mappedProvider);
 			// The account id from the quote is wrapped as an identity of the source application's
 			// AccountID provider, so the query can find associations pointing at it.
-			Identity accountBpHomeAddress = new Identity(mappedIdProvider, Convert.ToInt32(accountid));
+			Identity accountIdentity = new Identity(mappedIdProvider, Convert.ToInt32(accountid));
 
 			// now execute the query...
-			IteratorBase iterator = associationQuery.Execute(executeName, accountBpHomeAddress);
+			IteratorBase iterator = associationQuery.Execute(executeName, accountIdentity);
 			if (iterator != null)
 			{
 				if (iterator.Read())
